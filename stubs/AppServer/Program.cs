@@ -24,7 +24,7 @@ public class AppServer : IAppServerContract
         user = args[1]; password = args[2];
         var host = new ServiceHost(typeof(AppServer));
         host.AddServiceEndpoint(typeof(IAppServerContract), new NetTcpBinding(SecurityMode.None),
-            "net.tcp://localhost:" + args[0] + "/KNmHctorWCF");
+            "net.tcp://127.0.0.1:" + args[0] + "/KNmHctorWCF");
         host.Description.Behaviors.Add(new MonoWorkarounds());
         foreach (var operation in host.Description.Endpoints[0].Contract.Operations)
         {
