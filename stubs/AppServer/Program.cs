@@ -70,9 +70,9 @@ public class AppServer : IAppServerContract
     public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object[] Params, ref object OwnerData)
     {
         CheckLogin();
+        List<object> rows;
         lock (providers)
-            if (!providers.ContainsKey(ProviderName)) throw new FaultException("Proveedor desconocido: " + ProviderName);
-        var rows = Rows(ProviderName);
+            if (!providers.TryGetValue(ProviderName, out rows)) throw new FaultException("Proveedor desconocido: " + ProviderName);
         lock (rows)
         {
             var records = (Count == -1 ? rows : rows.Take(Count)).ToArray();
