@@ -256,7 +256,9 @@ namespace RemoteDataBridge
         {
             g_valueA = valueA; g_valueB = valueB;
 
-            // The previous channel is not closed here.
+            // The previous channel is aborted, not closed, because on a reconnect it is broken and
+            // Close would throw.
+            if (com != null) { ((IClientChannel)com).Abort(); }
             com = new ServiceWrapper<IAppServerContract>(valueA, valueB).Channel;
         }
 
@@ -279,7 +281,7 @@ namespace RemoteDataBridge
 
         /// <summary>
         /// Returns the server's result code. Per InicializaServer, 1 means login failure. On
-        /// communication errors or timeouts it returns 0 with p_data_out set to 0 and the error
+        /// communication errors or timeouts it returns 1 with p_data_out set to 0 and the error
         /// text in p_txtError, instead of throwing.
         /// </summary>
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
@@ -306,14 +308,12 @@ namespace RemoteDataBridge
             }
             catch (System.ServiceModel.CommunicationException E)
             {
-                // Returning 0 here means InicializaServer does not treat this as a failure,
-                // because it checks only for 1.
-                p_data_out = 0; p_txtError = E.Message; return 0;
+                p_data_out = 0; p_txtError = E.Message; return 1;
             }
             catch (TimeoutException E)
             {
                 p_data_out = 0;
-                p_txtError = E.Message; return 0;
+                p_txtError = E.Message; return 1;
             }
             catch (Exception e)
             {
