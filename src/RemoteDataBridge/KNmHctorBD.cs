@@ -28,7 +28,7 @@ namespace RemoteDataBridge
         /// from the caller.
         /// </summary>
         object g_data_in, g_data_out;
-        string g_Txterror,g_valueA, g_valueB;
+        string g_Txterror,g_host, g_port;
 
         public KNmHctor() { }
         
@@ -44,7 +44,7 @@ namespace RemoteDataBridge
         {
             // This must come before the login, because it replaces com and the login has to travel
             // on the new channel.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
@@ -252,14 +252,14 @@ namespace RemoteDataBridge
         /// The channel is replaced each time this is called. The arguments are kept so a reconnect
         /// can rebuild the same channel.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA; g_valueB = valueB;
+            g_host = host; g_port = port;
 
             // The previous channel is aborted, not closed, because on a reconnect it is broken and
             // Close would throw.
             if (com != null) { ((IClientChannel)com).Abort(); }
-            com = new ServiceWrapper<IAppServerContract>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IAppServerContract>(host, port).Channel;
         }
 
         /// <summary>
@@ -484,7 +484,7 @@ namespace RemoteDataBridge
     [Guid("1897797B-F26B-494D-9269-B772A2CAD626")]
     public interface IKNmHctor
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         System.DateTime BuscarFechaServidor();
