@@ -297,8 +297,7 @@ namespace RemoteDataBridge
                 // Any input that is not object[], including DBNull, fails this cast and is
                 // rethrown as a COMException. g_data_in is stored before the cast, so it still
                 // changes.
-                object[] p_data_in_ = (object[])p_data_in;
-                int retVal = com.ProgramLogin(p_data_in_, out p_data_out_, out p_txtError);
+                int retVal = com.ProgramLogin((object[])p_data_in, out p_data_out_, out p_txtError);
                 p_data_out = p_data_out_;
                 return retVal;
             }
@@ -378,9 +377,8 @@ namespace RemoteDataBridge
         {
             try
             {
-                object[] pArrProg1 = (object[])pArrPrograma;
                 object[] pDataOUT_;
-                com.BuscarPathProgramaArreglo(pArrProg1, pStParams, pStTipUsua, pStCodUsua, out pDataOUT_);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDataOUT_);
                 pDataOUT = pDataOUT_;
             }
             catch (System.ServiceModel.FaultException e)
@@ -399,9 +397,7 @@ namespace RemoteDataBridge
         {
             try
             {
-                object[] pDataIN1 = (object[])pDataIN;
-                int retVal = com.GenerarRMT(pDataIN1);
-                return retVal;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -419,8 +415,7 @@ namespace RemoteDataBridge
         {
             try
             {
-                object[] pDataIN1 = (object[])pDataIN;
-                com.AsignaEmpresa(pDataIN1);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -437,9 +432,8 @@ namespace RemoteDataBridge
         {
             try
             {
-                object[] pDataIN_ = (object[])pDataIN;
                 object[] pDataOUT_;
-                int retVal = com.EjecutarSQL(pDataIN_, out pDataOUT_, out pStError);
+                int retVal = com.EjecutarSQL((object[])pDataIN, out pDataOUT_, out pStError);
                 pDataOUT = pDataOUT_;
                 return retVal;
             }
@@ -449,21 +443,17 @@ namespace RemoteDataBridge
             }
             catch (System.ServiceModel.CommunicationException)
             {
-                // The input is cast again inside the retry because the try block's locals are not
-                // in scope here. The retry sends exactly the same array.
                 InicializaServer();
-                object[] pDataIN_ = (object[])pDataIN;
                 object[] pDataOUT_; 
-                int retVal = com.EjecutarSQL(pDataIN_, out pDataOUT_, out pStError);
+                int retVal = com.EjecutarSQL((object[])pDataIN, out pDataOUT_, out pStError);
                 pDataOUT = pDataOUT_;
                 return retVal;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object[] pDataIN_ = (object[])pDataIN;
                 object[] pDataOUT_; 
-                int retVal = com.EjecutarSQL(pDataIN_, out pDataOUT_, out pStError);
+                int retVal = com.EjecutarSQL((object[])pDataIN, out pDataOUT_, out pStError);
                 pDataOUT = pDataOUT_;
                 return retVal;
             }
